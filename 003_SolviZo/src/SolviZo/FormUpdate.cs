@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.IO;
 using System.Threading;
+using JPTools;
 
 namespace SolviZo
 {
@@ -63,7 +64,7 @@ namespace SolviZo
                 // killed processes time to release their files.
                 Thread.Sleep(5000);
 
-                string mainPath = Tools.StartupPath();
+                string mainPath = Utils.StartupPath();
                 string updatePath = Path.Combine(mainPath, "Update");
 
                 if (FileInfoList == null || FileInfoList.Length == 0)
