@@ -73,20 +73,18 @@ namespace JalsaVanMain
                 reportImgDelete = new ReportImgDelete();
 
                 var configHandle = ClientConfig.Load();
-                IDCatch.StartCapturer();
-                // The handler is attached after capture starts, so an ID captured in between is
-                // not delivered.
                 IDCatch.IDCaptured += IDCatch_IDCaptured;
+                IDCatch.StartCapturer();
 
                 //如果确定要保存报告则启动以下程序
                 if (configHandle.SaveReportImg.IsUseImgSave)
                 {
-                    reportImgGet.StartGetReportImg();
                     reportImgGet.ReportImgClean += ReportImgGet_ReportImgClean;
+                    reportImgGet.StartGetReportImg();
                     if (configHandle.SaveReportImg.IsAutoDeleteSaveImg)
                     {
-                        reportImgDelete.StartDeleteReportImg();
                         reportImgDelete.ReportImgClean += ReportImgDelete_ReportImgClean;
+                        reportImgDelete.StartDeleteReportImg();
                     }
                 }
             }

@@ -1,4 +1,5 @@
 using JPDataModel;
+using ClientConfigModel = JPDataModel.ClientConfigModel;
 using JalsaVanMain.Mode;
 using JPTools;
 using Newtonsoft.Json;
@@ -437,7 +438,7 @@ namespace JalsaVanMain
                                     if (jo["IDCatch"]["IDCapType"] != null)
                                     { tmpData.IDCapType = (string)jo["IDCatch"]["IDCapType"]; }
                                     if (jo["IDCatch"]["IDBitmapRatio"] != null)
-                                    { tmpData.IDBitmapRatio = (int)jo["IDCatch"]["IDBitmapRatio"]; }
+                                    { tmpData.IDBitmapRatio = (double)jo["IDCatch"]["IDBitmapRatio"]; }
                                     if (jo["IDCatch"]["IDRegex"] != null)
                                     { tmpData.IDRegex = (string)jo["IDCatch"]["IDRegex"]; }
                                     if (jo["IDCatch"]["OCRServerUrl"] != null)

@@ -15,6 +15,17 @@ namespace JalsaVanMain.Setting
         public UC_SaveReportImg()
         {
             InitializeComponent();
+
+            // The boxes are editable, so Text gives back what FillData puts in; the lists are
+            // the choices.
+            for (int i = 0; i < 24; i++)
+            {
+                ComboBox_AutoDeleteSaveTime_Hour.Items.Add(i.ToString());
+            }
+            for (int i = 0; i < 60; i++)
+            {
+                ComboBox_AutoDeleteSaveTime_Min.Items.Add(i.ToString());
+            }
         }
 
         /// <summary>
