@@ -77,13 +77,13 @@ namespace JalsaVan.Tests
         [Fact]
         public void ReportImgGetSavesImagesAndCleansOnFirstRunOnlyWhenAsked()
         {
-            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             string reply = "[{\"fileName\":\"reports/a.png\",\"content\":\"" + Convert.ToBase64String(Encoding.ASCII.GetBytes("image-a")) + "\"}]";
             int requests = 0;
             using (TestServer server = new TestServer((context, body) => { Interlocked.Increment(ref requests); return reply; }))
             {
                 foreach (bool bootingDelete in new[] { true, false })
                 {
+                    string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
                     ClientConfig config = ClientConfig.Load();
                     config.SaveReportImg.ImgGetUrl = server.Url + "img";
                     config.SaveReportImg.ImgSavePath = folder;
@@ -111,7 +111,6 @@ namespace JalsaVan.Tests
                     WaitFor(() => File.Exists(Path.Combine(folder, "a.png")));
                     Assert.Equal("image-a", File.ReadAllText(Path.Combine(folder, "a.png")));
                     Assert.Contains(Directory.GetFiles(folder, "data_*.txt"), f => File.ReadAllText(f) == reply);
-                    Directory.Delete(folder, true);
                 }
             }
         }
