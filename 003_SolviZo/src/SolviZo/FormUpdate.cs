@@ -23,6 +23,9 @@ namespace SolviZo
         {
             try
             {
+                InitializeComponent();
+                this.Load += new System.EventHandler(this.FormUpdate_Load);
+
                 if (args.Length != 0)
                 {
                     MainProcess = args[0];
@@ -33,9 +36,6 @@ namespace SolviZo
                     // folder.
                     FileInfoList = args[3].Split('|');
                 }
-
-                InitializeComponent();
-                this.Load += new System.EventHandler(this.FormUpdate_Load);
             }
             catch (Exception e)
             {
@@ -100,6 +100,13 @@ namespace SolviZo
                 }
 
                 Logger.Instance.Write(copyResult, null);
+
+                // A failed copy keeps the staging folder and the form, so the update can be retried.
+                if (copyResult != string.Empty)
+                {
+                    MessageBox.Show("更新文件复制失败，请检查后重试更新流程：" + Environment.NewLine + copyResult);
+                    return;
+                }
 
                 if (MessageBox.Show("更新完毕，点击确认退出更新程序。", "提示", MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
                 {
