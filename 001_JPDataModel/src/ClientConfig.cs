@@ -63,13 +63,16 @@ namespace JPDataModel
                     {
                         return;
                     }
-                    // File.Move throws if the target exists on .NET Framework, so the old file is
-                    // removed first.
+                    // File.Move throws if the target exists on .NET Framework, so an existing file is
+                    // swapped by File.Replace, which never leaves the path without a file for Load.
                     if (File.Exists(name))
                     {
-                        File.Delete(name);
+                        File.Replace(name2, name, null);
                     }
-                    File.Move(name2, name);
+                    else
+                    {
+                        File.Move(name2, name);
+                    }
                 }
                 catch (Exception structException_)
                 {
