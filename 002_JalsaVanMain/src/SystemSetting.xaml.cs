@@ -199,6 +199,11 @@ namespace JalsaVanMain
 
             try
             {
+                //界面上没有的设置沿用已保存的值
+                ClientConfig savedConfig = ClientConfig.Load();
+                ClientConfigModel.JalsaVan_DiagnosisResultInfo savedDiagnosisResultInfo = savedConfig.DiagnosisResultInfo ?? new ClientConfigModel.JalsaVan_DiagnosisResultInfo();
+                ClientConfigModel.JalsaVan_IDCatch savedIDCatch = savedConfig.IDCatch ?? new ClientConfigModel.JalsaVan_IDCatch();
+
                 //诊断结果信息
                 ClientConfigModel.JalsaVan_DiagnosisResultInfo DiagnosisResultInfo = new ClientConfigModel.JalsaVan_DiagnosisResultInfo()
                 {
@@ -213,6 +218,12 @@ namespace JalsaVanMain
 
                         ).TrimEnd(','),
 
+                    AnnotationColor = savedDiagnosisResultInfo.AnnotationColor,
+                    Diseases_feijiejie = savedDiagnosisResultInfo.Diseases_feijiejie,
+                    Diseases_feiyan = savedDiagnosisResultInfo.Diseases_feiyan,
+                    Diseases_xiongshui = savedDiagnosisResultInfo.Diseases_xiongshui,
+                    Diseases_feidapao = savedDiagnosisResultInfo.Diseases_feidapao,
+                    Diseases_leigu = savedDiagnosisResultInfo.Diseases_leigu,
                 };
 
                 //标识采集类型
@@ -224,6 +235,7 @@ namespace JalsaVanMain
                     //标识区域坐标
                     var IDRect = Utils.ParseIntArray(this.UC_IDCatch.TextBox_IDRect.Text, 4);
                     IDCatch.IDRectPosttion = new System.Drawing.Rectangle(IDRect[0], IDRect[1], IDRect[2], IDRect[3]);
+                    IDCatch.IDBitmapRatio = savedIDCatch.IDBitmapRatio;
 
                     //标识过滤正则
                     IDCatch.IDRegex = this.UC_IDCatch.TextBox_IDRegex.Text;
