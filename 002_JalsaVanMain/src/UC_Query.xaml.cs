@@ -155,7 +155,7 @@ namespace JalsaVanMain
                 string urlArgument = string.IsNullOrEmpty(url) ? "" : "\"" + url.Replace("\"", "%22") + "\"";
 
                 processStartInfo.Arguments = urlArgument
-                + string.Format(@" --user-data-dir={0}userData_Monitor_{1}", AppDomain.CurrentDomain.BaseDirectory, mintor)
+                + string.Format(@" --user-data-dir=""{0}userData_Monitor_{1}""", AppDomain.CurrentDomain.BaseDirectory, mintor)
                 + " --disable-background-networking"
                 + string.Format(" --window-position={0},{1}", browserDefaultScreen.WorkingArea.X, browserDefaultScreen.WorkingArea.Y)
                 + string.Format(" --window-size={0},{1}", browserDefaultScreen.WorkingArea.Width, browserDefaultScreen.WorkingArea.Height);
