@@ -61,8 +61,10 @@ namespace JalsaVanMain
             }
             catch (Exception ex)
             {
-                // Errors here are only logged, not rethrown.
+                // Errors here are logged, and the application shuts down so that the mutex is
+                // released and a later launch can start.
                 JPTools.Logger.Instance.Write("初始化异常", ex);
+                Application.Current.Shutdown();
             }
         }
 

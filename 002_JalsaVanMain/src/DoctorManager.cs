@@ -213,10 +213,11 @@ namespace JalsaVanMain
         /// </summary>
         public void ShowMainWindow()
         {
-            // ShowDialog blocks until the main window closes, so this call returns only on quit.
+            // Shown modeless, since hiding a modal window from the tray would end its dialog loop;
+            // the application ends when OnQuit closes the window.
             notify.Visible = true;
             mainWindow.ShowActivated = true;
-            mainWindow.ShowDialog();
+            mainWindow.Show();
         }
 
         /// <summary>
