@@ -55,28 +55,28 @@ namespace JPDataModel
             {
                 try
                 {
-                    string name = Utils.GetPath("DoctorConfig.json");
-                    string name2 = name + "_temp";
+                    string path = Utils.GetPath(Global.configName);
+                    string tempPath = path + "_temp";
                     // A non-zero result means the write failed; returning here keeps the old file
                     // and leaves the temp file behind.
-                    if (Utils.ToJsonFile(config, name2, true) != 0)
+                    if (Utils.ToJsonFile(config, tempPath, true) != 0)
                     {
                         return;
                     }
                     // File.Move throws if the target exists on .NET Framework, so an existing file is
                     // swapped by File.Replace, which never leaves the path without a file for Load.
-                    if (File.Exists(name))
+                    if (File.Exists(path))
                     {
-                        File.Replace(name2, name, null);
+                        File.Replace(tempPath, path, null);
                     }
                     else
                     {
-                        File.Move(name2, name);
+                        File.Move(tempPath, path);
                     }
                 }
-                catch (Exception structException_)
+                catch (Exception ex)
                 {
-                    Logger.Instance.Write("ToJsonFile", structException_);
+                    Logger.Instance.Write("ToJsonFile", ex);
                 }
             }
         }
@@ -89,10 +89,10 @@ namespace JPDataModel
         {
             try
             {
-                string name = Utils.GetPath("DoctorConfig.json");
+                string path = Utils.GetPath(Global.configName);
                 // First run: writes a file with every section filled with defaults, then reads it
                 // back like any other file.
-                if (!File.Exists(name))
+                if (!File.Exists(path))
                 {
                     ClientConfig config = new ClientConfig();
                     config.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
@@ -104,17 +104,17 @@ namespace JPDataModel
                     config.SaveReportImg = new JalsaVan_SaveReportImg();
                     ClientConfig.Save(config);
                 }
-                string fullName = Utils.LoadResource(name);
-                if (!Utils.IsNullOrEmpty(fullName))
+                string json = Utils.LoadResource(path);
+                if (!Utils.IsNullOrEmpty(json))
                 {
-                    ClientConfig config2 = Utils.FromJson<ClientConfig>(fullName);
-                    if (config2 == null)
+                    ClientConfig loadedConfig = Utils.FromJson<ClientConfig>(json);
+                    if (loadedConfig == null)
                     {
                         // Unlike the first-run path, these fallbacks leave every section null, so
                         // callers must run Calibration first or check each section.
                         return new ClientConfig();
                     }
-                    return config2;
+                    return loadedConfig;
                 }
                 return new ClientConfig();
             }
@@ -132,8 +132,8 @@ namespace JPDataModel
         {
             try
             {
-                string name = Utils.GetPath("DoctorConfig.json");
-                if (!File.Exists(name))
+                string path = Utils.GetPath(Global.configName);
+                if (!File.Exists(path))
                 {
                     ClientConfig config = new ClientConfig();
                     config.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
@@ -145,114 +145,110 @@ namespace JPDataModel
                     config.SaveReportImg = new JalsaVan_SaveReportImg();
                     ClientConfig.Save(config);
                 }
-                string fullName = Utils.LoadResource(name);
-                if (!Utils.IsNullOrEmpty(fullName))
+                string json = Utils.LoadResource(path);
+                if (!Utils.IsNullOrEmpty(json))
                 {
-                    ClientConfig config2 = Utils.FromJson<ClientConfig>(fullName);
+                    ClientConfig loadedConfig = Utils.FromJson<ClientConfig>(json);
                     // Unparseable content is replaced by a full default file, discarding whatever
                     // was there.
-                    if (config2 == null)
+                    if (loadedConfig == null)
                     {
-                        ClientConfig config6 = new ClientConfig();
-                        config6.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
-                        config6.IDCatch = new JalsaVan_IDCatch();
-                        config6.MainDisplay = new JalsaVan_MainDisplay();
-                        config6.ProgramUpdate = new JalsaVan_ProgramUpdate();
-                        config6.WebJump = new JalsaVan_WebJump();
-                        config6.MainSetting = new JalsaVan_MainSetting();
-                        config6.SaveReportImg = new JalsaVan_SaveReportImg();
-                        ClientConfig.Save(config6);
+                        ClientConfig defaultConfig = new ClientConfig();
+                        defaultConfig.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
+                        defaultConfig.IDCatch = new JalsaVan_IDCatch();
+                        defaultConfig.MainDisplay = new JalsaVan_MainDisplay();
+                        defaultConfig.ProgramUpdate = new JalsaVan_ProgramUpdate();
+                        defaultConfig.WebJump = new JalsaVan_WebJump();
+                        defaultConfig.MainSetting = new JalsaVan_MainSetting();
+                        defaultConfig.SaveReportImg = new JalsaVan_SaveReportImg();
+                        ClientConfig.Save(defaultConfig);
                     }
                     else
                     {
                         // Only rewrites when a section is missing; a complete file is left as it
                         // is.
-                        if (config2.DiagnosisResultInfo == null || config2.IDCatch == null || config2.MainDisplay == null || config2.ProgramUpdate == null || config2.WebJump == null || config2.MainSetting == null || config2.SaveReportImg == null)
+                        if (loadedConfig.DiagnosisResultInfo == null || loadedConfig.IDCatch == null || loadedConfig.MainDisplay == null || loadedConfig.ProgramUpdate == null || loadedConfig.WebJump == null || loadedConfig.MainSetting == null || loadedConfig.SaveReportImg == null)
                         {
                             // Keeps every section that was read and fills only the missing ones
                             // with defaults.
-                            ClientConfig config3 = new ClientConfig();
-                            if (config2.DiagnosisResultInfo == null)
+                            ClientConfig repairedConfig = new ClientConfig();
+                            if (loadedConfig.DiagnosisResultInfo == null)
                             {
-                                config3.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
+                                repairedConfig.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
                             }
                             else
                             {
-                                config3.DiagnosisResultInfo = config2.DiagnosisResultInfo;
+                                repairedConfig.DiagnosisResultInfo = loadedConfig.DiagnosisResultInfo;
                             }
-                            if (config2.IDCatch == null)
+                            if (loadedConfig.IDCatch == null)
                             {
-                                config3.IDCatch = new JalsaVan_IDCatch();
+                                repairedConfig.IDCatch = new JalsaVan_IDCatch();
                             }
                             else
                             {
-                                config3.IDCatch = config2.IDCatch;
+                                repairedConfig.IDCatch = loadedConfig.IDCatch;
                             }
-                            if (config2.MainDisplay == null)
+                            if (loadedConfig.MainDisplay == null)
                             {
-                                config3.MainDisplay = new JalsaVan_MainDisplay();
+                                repairedConfig.MainDisplay = new JalsaVan_MainDisplay();
                             }
                             else
                             {
-                                config3.MainDisplay = config2.MainDisplay;
+                                repairedConfig.MainDisplay = loadedConfig.MainDisplay;
                             }
-                            if (config2.ProgramUpdate == null)
+                            if (loadedConfig.ProgramUpdate == null)
                             {
-                                config3.ProgramUpdate = new JalsaVan_ProgramUpdate();
+                                repairedConfig.ProgramUpdate = new JalsaVan_ProgramUpdate();
                             }
                             else
                             {
-                                config3.ProgramUpdate = config2.ProgramUpdate;
+                                repairedConfig.ProgramUpdate = loadedConfig.ProgramUpdate;
                             }
-                            if (config2.WebJump == null)
+                            if (loadedConfig.WebJump == null)
                             {
-                                config3.WebJump = new JalsaVan_WebJump();
+                                repairedConfig.WebJump = new JalsaVan_WebJump();
                             }
                             else
                             {
-                                config3.WebJump = config2.WebJump;
+                                repairedConfig.WebJump = loadedConfig.WebJump;
                             }
-                            if (config2.MainSetting == null)
+                            if (loadedConfig.MainSetting == null)
                             {
-                                config3.MainSetting = new JalsaVan_MainSetting();
+                                repairedConfig.MainSetting = new JalsaVan_MainSetting();
                             }
                             else
                             {
-                                config3.MainSetting = config2.MainSetting;
+                                repairedConfig.MainSetting = loadedConfig.MainSetting;
                             }
-                            if (config2.SaveReportImg == null)
+                            if (loadedConfig.SaveReportImg == null)
                             {
-                                config3.SaveReportImg = new JalsaVan_SaveReportImg();
+                                repairedConfig.SaveReportImg = new JalsaVan_SaveReportImg();
                             }
                             else
                             {
-                                config3.SaveReportImg = config2.SaveReportImg;
+                                repairedConfig.SaveReportImg = loadedConfig.SaveReportImg;
                             }
-                            ClientConfig.Save(config3);
+                            ClientConfig.Save(repairedConfig);
                         }
                     }
                 }
                 else
                 {
-                    ClientConfig config5 = new ClientConfig();
-                    config5.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
-                    config5.IDCatch = new JalsaVan_IDCatch();
-                    config5.MainDisplay = new JalsaVan_MainDisplay();
-                    config5.ProgramUpdate = new JalsaVan_ProgramUpdate();
-                    config5.WebJump = new JalsaVan_WebJump();
-                    config5.MainSetting = new JalsaVan_MainSetting();
-                    config5.SaveReportImg = new JalsaVan_SaveReportImg();
-                    ClientConfig.Save(config5);
+                    ClientConfig defaultConfig = new ClientConfig();
+                    defaultConfig.DiagnosisResultInfo = new JalsaVan_DiagnosisResultInfo();
+                    defaultConfig.IDCatch = new JalsaVan_IDCatch();
+                    defaultConfig.MainDisplay = new JalsaVan_MainDisplay();
+                    defaultConfig.ProgramUpdate = new JalsaVan_ProgramUpdate();
+                    defaultConfig.WebJump = new JalsaVan_WebJump();
+                    defaultConfig.MainSetting = new JalsaVan_MainSetting();
+                    defaultConfig.SaveReportImg = new JalsaVan_SaveReportImg();
+                    ClientConfig.Save(defaultConfig);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Instance.Write("Config Calibration Fail", ex);
             }
-        }
-
-        public ClientConfig()
-        {
         }
     }
 }
