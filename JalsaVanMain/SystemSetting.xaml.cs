@@ -265,7 +265,7 @@ namespace JalsaVanMain
                 //自动更新参数
                 ClientConfigModel.JalsaVan_ProgramUpdate ProgramUpdate = new ClientConfigModel.JalsaVan_ProgramUpdate()
                 {
-                    SystemVersion = this.UC_ProgramUpdate.TextBox_SystemVersion.Text == "" ? "4.3.2" : this.UC_ProgramUpdate.TextBox_SystemVersion.Text,
+                    SystemVersion = this.UC_ProgramUpdate.TextBox_SystemVersion.Text == "" ? Global.systemVersion : this.UC_ProgramUpdate.TextBox_SystemVersion.Text,
 
                     FTPUserName = this.UC_ProgramUpdate.TextBox_FTPUserName.Password,
                     FTPPassword = this.UC_ProgramUpdate.TextBox_FTPPassword.Password,

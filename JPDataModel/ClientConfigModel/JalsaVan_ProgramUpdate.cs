@@ -8,7 +8,7 @@ namespace JPDataModel.ClientConfigModel
 		/// <summary>
 		/// 版本信息
 		/// </summary>
-        public string SystemVersion { get; set; } = "4.3.2";
+        public string SystemVersion { get; set; } = Global.systemVersion;
 
 		/// <summary>
 		/// FTP用户信息
