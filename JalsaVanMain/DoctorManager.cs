@@ -315,7 +315,7 @@ namespace JalsaVanMain
                                         new checkResultData()
                                         {
                                             studyUID = returnCheckResult.errMsg,
-                                            checkResult = Utils.GetThreatedText("脑卒中", 10),
+                                            checkResult = Utils.GetTruncatedText("脑卒中", 10),
                                             checkResultWhole = "脑卒中",
                                             checkFullMsg = "脑卒中",
                                             checkStatus = "诊断成功",
@@ -396,7 +396,7 @@ namespace JalsaVanMain
                                 if (returnResults.Count <= 0)
                                 {
                                     //data集合为0
-                                    this.mainWindow.UpDataMinWindowConetnt(id, null);
+                                    this.mainWindow.UpdateMinWindowContent(id, null);
                                 }
                                 else
                                 {
@@ -419,7 +419,7 @@ namespace JalsaVanMain
                                             new checkResultData()
                                             {
                                                 studyUID = returnResults[i].StudyInstanceUID,
-                                                checkResult = Utils.GetThreatedText(returnResults[i].Result, 10),
+                                                checkResult = Utils.GetTruncatedText(returnResults[i].Result, 10),
                                                 checkResultWhole = returnResults[i].Result,
                                                 checkFullMsg = returnResults[i].Result,
                                                 checkStatus = returnResults[i].Status,
@@ -477,7 +477,7 @@ namespace JalsaVanMain
                     // only that case.
                     if (checkResults.Count > 0)
                     {
-                        this.mainWindow.UpDataMinWindowConetnt(id, checkResults);
+                        this.mainWindow.UpdateMinWindowContent(id, checkResults);
                     }
                 }
             }
@@ -502,7 +502,7 @@ namespace JalsaVanMain
                     password = password
                 };
 
-                var response = Utils.StringResultPostAsync<JPToken_Response>(authUrl, request);
+                var response = Utils.PostJson<JPToken_Response>(authUrl, request);
 
                 return response.Token;
             }

@@ -26,7 +26,7 @@ namespace JalsaVanMain
             mw = this;
 
             UC_Query.SearchID += id => SearchID?.Invoke(id);
-            UC_Query.MainWindowReset += () => UpDataMinWindowConetnt(null, null);
+            UC_Query.MainWindowReset += () => UpdateMinWindowContent(null, null);
             UC_Query.SetMainWindowStyle_Loading += () => SetMainWindowStyle(EnumMainWindowStyle.Loading);
 
             SetMainWindowStyle(EnumMainWindowStyle.Original);
@@ -45,11 +45,11 @@ namespace JalsaVanMain
         /// 显示查询结果，第一行决定状态、日期与默认跳转地址；结果为null时清空窗口。
         /// 可从后台线程调用。
         /// </summary>
-        public void UpDataMinWindowConetnt(string id, List<checkResultData> checkResults)
+        public void UpdateMinWindowContent(string id, List<checkResultData> checkResults)
         {
             if (!Dispatcher.CheckAccess())
             {
-                Dispatcher.Invoke(new Action(() => UpDataMinWindowConetnt(id, checkResults)));
+                Dispatcher.Invoke(new Action(() => UpdateMinWindowContent(id, checkResults)));
                 return;
             }
 

@@ -107,14 +107,14 @@ namespace JalsaVanMain
                 // The configured monitor is zero-based; adding one keeps the index at one or more,
                 // and it also names the per-monitor profile folder, e.g. monitor 0 gives
                 // userData_Monitor_1.
-                var mintor = config.WebJump.BrowserDefaultMonitor + 1;
+                var monitor = config.WebJump.BrowserDefaultMonitor + 1;
 
                 // Screens are sorted left to right by X, so monitor 0 is the leftmost screen, not
                 // the primary one. An index past the screen count throws and lands in the catch.
                 List<System.Windows.Forms.Screen> allTargetScreens = System.Windows.Forms.Screen.AllScreens.OrderBy(x => x.Bounds.X).ToList();
 
                 //添加一层冗余，以防脏数据识别
-                System.Windows.Forms.Screen browserDefaultScreen = allTargetScreens[mintor > 0 ? mintor - 1 : 0];
+                System.Windows.Forms.Screen browserDefaultScreen = allTargetScreens[monitor > 0 ? monitor - 1 : 0];
 
                 System.Diagnostics.ProcessStartInfo processStartInfo = new System.Diagnostics.ProcessStartInfo();
 
@@ -155,7 +155,7 @@ namespace JalsaVanMain
                 string urlArgument = string.IsNullOrEmpty(url) ? "" : "\"" + url.Replace("\"", "%22") + "\"";
 
                 processStartInfo.Arguments = urlArgument
-                + string.Format(@" --user-data-dir=""{0}userData_Monitor_{1}""", AppDomain.CurrentDomain.BaseDirectory, mintor)
+                + string.Format(@" --user-data-dir=""{0}userData_Monitor_{1}""", AppDomain.CurrentDomain.BaseDirectory, monitor)
                 + " --disable-background-networking"
                 + string.Format(" --window-position={0},{1}", browserDefaultScreen.WorkingArea.X, browserDefaultScreen.WorkingArea.Y)
                 + string.Format(" --window-size={0},{1}", browserDefaultScreen.WorkingArea.Width, browserDefaultScreen.WorkingArea.Height);

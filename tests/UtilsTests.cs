@@ -42,7 +42,7 @@ namespace JalsaVan.Tests
         }
 
         [Fact]
-        public void StringResultPostAsyncSendsJsonAndReadsReply()
+        public void PostJsonSendsJsonAndReadsReply()
         {
             string received = null;
             using (TestServer server = new TestServer((context, body) =>
@@ -51,7 +51,7 @@ namespace JalsaVan.Tests
                 return "{\"Token\":\"t-1\"}";
             }))
             {
-                TokenReply reply = Utils.StringResultPostAsync<TokenReply>(server.Url + "token", new { username = "doc", password = "pw" });
+                TokenReply reply = Utils.PostJson<TokenReply>(server.Url + "token", new { username = "doc", password = "pw" });
 
                 Assert.Equal("t-1", reply.Token);
                 Assert.StartsWith("POST ", received);

@@ -123,7 +123,7 @@ namespace JPTools
         /// <summary>
         /// POST请求，请求对象以JSON发送，应答按JSON转为T；失败时抛出异常
         /// </summary>
-        public static T StringResultPostAsync<T>(string url, object request)
+        public static T PostJson<T>(string url, object request)
         {
             HttpWebRequest webRequest = (HttpWebRequest)WebRequest.Create(url);
             webRequest.Method = "POST";
@@ -148,7 +148,7 @@ namespace JPTools
         /// <summary>
         /// 截取前n个字符作为简短显示，被截断时以"..."结尾
         /// </summary>
-        public static string GetThreatedText(string text, int n)
+        public static string GetTruncatedText(string text, int n)
         {
             if (text == null || text.Length <= n)
             {
