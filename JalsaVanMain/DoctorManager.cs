@@ -404,7 +404,7 @@ namespace JalsaVanMain
                                     string token = GetToken(config.IDCatch.TokenUser, config.IDCatch.TokenPassword, config.IDCatch.TokenUrl);
 
                                     string diseaseList = config.DiagnosisResultInfo.DiseasesList;
-                                    string disPlayPosi = config.DiagnosisResultInfo.Position.ToString();
+                                    string displayPosition = config.DiagnosisResultInfo.Position.ToString();
 
                                     // Always empty, so it adds nothing to the URL.
                                     string position = "";
@@ -414,7 +414,6 @@ namespace JalsaVanMain
                                     string serNum = "&serNum=" + id;
                                     for (int i = 0; i < returnResults.Count; i++)
                                     {
-                                        string no = returnResults[i].StudyInstanceUID;
                                         checkResults.Add(
                                             new checkResultData()
                                             {
@@ -425,7 +424,7 @@ namespace JalsaVanMain
                                                 checkStatus = returnResults[i].Status,
                                                 checkDate = returnResults[i].CompletedTime.ToString() == "" ? "" : Convert.ToDateTime(returnResults[i].CompletedTime).ToString("yyyy-MM-dd"),
                                                 checkModality = returnResults[i].Modality,
-                                                checkUrl = config.IDCatch.SystemUrl + "?dis=" + diseaseList + position + "&POS=" + disPlayPosi + img_save + serNum + "&studyUid=" + no + "&token=" + token + user_code,
+                                                checkUrl = config.IDCatch.SystemUrl + "?dis=" + diseaseList + position + "&POS=" + displayPosition + img_save + serNum + "&studyUid=" + returnResults[i].StudyInstanceUID + "&token=" + token + user_code,
                                                 checkPatientName = returnResults[i].PatientName
                                             }
                                         );

@@ -63,11 +63,11 @@ namespace JalsaVanMain
                 this.UC_DiagnosisResultInfo.RadioButton_position1.IsChecked = clientConfig.DiagnosisResultInfo.Position == 1;
                 this.UC_DiagnosisResultInfo.RadioButton_position2.IsChecked = clientConfig.DiagnosisResultInfo.Position == 2;
 
-                this.UC_DiagnosisResultInfo.CheckBox_feijiejie.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains(("0"));
-                this.UC_DiagnosisResultInfo.CheckBox_feiyan.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains(("1"));
-                this.UC_DiagnosisResultInfo.CheckBox_xiongshui.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains(("2"));
-                this.UC_DiagnosisResultInfo.CheckBox_feidapao.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains(("3"));
-                this.UC_DiagnosisResultInfo.CheckBox_leigu.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains(("4"));
+                this.UC_DiagnosisResultInfo.CheckBox_feijiejie.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains("0");
+                this.UC_DiagnosisResultInfo.CheckBox_feiyan.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains("1");
+                this.UC_DiagnosisResultInfo.CheckBox_xiongshui.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains("2");
+                this.UC_DiagnosisResultInfo.CheckBox_feidapao.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains("3");
+                this.UC_DiagnosisResultInfo.CheckBox_leigu.IsChecked = clientConfig.DiagnosisResultInfo.DiseasesList.Contains("4");
             }
 
             if (clientConfig.IDCatch != null)
@@ -351,8 +351,8 @@ namespace JalsaVanMain
             {
                 Logger.Instance.Write("保存更改后的设置文件。");
 
-                ClientConfig newConfig = new ClientConfig();
-                string outMes = "";
+                ClientConfig newConfig;
+                string outMes;
                 if (this.GetData(out newConfig, out outMes) == false)
                 {
                     System.Windows.MessageBox.Show(outMes);
@@ -393,7 +393,7 @@ namespace JalsaVanMain
         {
             try
             {
-                System.Windows.Forms.OpenFileDialog openFileDialog1 = new OpenFileDialog()
+                System.Windows.Forms.OpenFileDialog openFileDialog = new OpenFileDialog()
                 {
                     Title = "选择配置文件",
                     Filter = "Json文件|*.json",
@@ -404,9 +404,9 @@ namespace JalsaVanMain
                     DefaultExt = "json"
                 };
 
-                if (openFileDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                if (openFileDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                 {
-                    using (Stream fs = openFileDialog1.OpenFile())
+                    using (Stream fs = openFileDialog.OpenFile())
                     {
                         using (StreamReader sr = new StreamReader(fs))
                         {
@@ -714,16 +714,16 @@ namespace JalsaVanMain
                     return false;
                 }
 
-                string ftpFileName = outMes;//取新版本的文件名称,一般只会存在最新的更新包
+                string updateFileName = outMes;//取新版本的文件名称,一般只会存在最新的更新包
 
-                if (!IsPlainFileName(ftpFileName))
+                if (!IsPlainFileName(updateFileName))
                 {
-                    outMes = "更新文件名称无效：" + ftpFileName;
+                    outMes = "更新文件名称无效：" + updateFileName;
                     return false;
                 }
 
                 string localPath = Utils.StartupPath();//保存到当前主程序的目录
-                var fileSavePath = Path.Combine(localPath, ftpFileName + ".zip");
+                var fileSavePath = Path.Combine(localPath, updateFileName + ".zip");
 
                 //下载zip文件
                 if (Utils.HttpGet_DownloadFile(requestUrl + "/api/jalsavan/download", fileSavePath, ref outMes) == false)

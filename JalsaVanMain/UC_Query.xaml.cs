@@ -133,7 +133,7 @@ namespace JalsaVanMain
                             MessageBox.Show("网页跳转相关设置未设置，请检查后重试");
                             return;
                         }
-                        processStartInfo.FileName = config.WebJump.BrowserProgramPath.ToString();
+                        processStartInfo.FileName = config.WebJump.BrowserProgramPath;
                         break;
                 }
 

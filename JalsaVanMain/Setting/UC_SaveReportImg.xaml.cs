@@ -41,7 +41,7 @@ namespace JalsaVanMain.Setting
                 // edit is not used here.
                 ClientConfig clientConfig = ClientConfig.Load();
                 //1.判断保存路径有没有设置
-                if ((string.IsNullOrEmpty(clientConfig.SaveReportImg.ImgSavePath)))
+                if (string.IsNullOrEmpty(clientConfig.SaveReportImg.ImgSavePath))
                 {
                     MessageBox.Show("图片保存地址未设置，请检查后重试。");
                     return;
@@ -53,8 +53,8 @@ namespace JalsaVanMain.Setting
                     //3.获取保存图片的文件夹
                     var dirInfo = new DirectoryInfo(imgSavePath);
                     //4.删除该文件夹下的所有文件
-                    FileInfo[] files_gzImg = dirInfo.GetFiles();
-                    foreach (FileInfo fi in files_gzImg)
+                    FileInfo[] files = dirInfo.GetFiles();
+                    foreach (FileInfo fi in files)
                     {
                         // If one file cannot be deleted, the loop stops and later files remain.
                         fi.Delete();
